@@ -1,0 +1,13 @@
+namespace eCard.Abstractions
+{
+    using System.Threading.Tasks;
+
+    public interface INotificationService
+    {
+        /// <summary>
+        /// The tags select which pushes this installation receives.
+        /// </summary>
+        Task RegisterForPushNotificationsAsync(IApiConnector client, string[] tags);
+        Task NotifiyUserAsync(string message);
+    }
+}
