@@ -11,7 +11,7 @@ using eCard.Services;
 using eCard.ViewModels;
 using eCard.Views;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Toolkit.Mvvm.DependencyInjection;
+using CommunityToolkit.Mvvm.DependencyInjection;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -76,6 +76,7 @@ namespace eCard
 
 			MessagingCenter.Subscribe<string, string>(this, "PushNotificationDeviceRegistered", (sender, registrationId) =>
 			{
+				NotificationService.RegistrationId = registrationId;
 				Device.BeginInvokeOnMainThread(async () =>
 				{
 					await UpdatePushNotification();

@@ -11,7 +11,7 @@ namespace eCard.Helpers
 {
 	public class ApiConnector : IApiConnector
 	{
-		private const string apiBaseUri = "https://ecard-api.example/Api/";
+		private static readonly string apiBaseUri = Environment.GetEnvironmentVariable("ECARD_API") ?? "https://ecard-api.example/Api/";
 		private readonly HttpClient client;
 		private const string ConfigureAsyncApplicationIdKey = "applicationInstallationId";
 		private const string ConfigureAsyncInstallationConfigPath = "MobileServices.Installation.config";

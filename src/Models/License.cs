@@ -82,6 +82,11 @@ namespace eCard.Models
 		/// </summary>
 		[JsonIgnore] 
 		public byte[] ProfileImageData { get; set; }
+		public string FirstName { get; set; }
+		public string LastName { get; set; }
+		public string Country { get; set; }
+		public string Federation { get; set; }
+		public string Role { get; set; }
 		#endregion
 	}
 }

@@ -31,5 +31,10 @@ namespace eCard.Models
 		public bool IsPaid { get; set; }
 		[JsonProperty("useLicenseToken", NullValueHandling = NullValueHandling.Ignore)] 
 		public string UseLicenseToken { get; set; }
+		public string Email { get; set; }
+		public string FullName { get; set; }
+		public string LicenseType { get; set; }
+		public string Status { get; set; }
+		public DateTime DateCreated { get; set; }
 	}
 }

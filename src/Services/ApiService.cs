@@ -1,7 +1,7 @@
 using eCard.Abstractions;
 using eCard.Helpers;
 using eCard.Models;
-using Microsoft.Toolkit.Mvvm.DependencyInjection;
+using CommunityToolkit.Mvvm.DependencyInjection;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -95,7 +95,7 @@ namespace eCard.Services
 		{
 			lock (locker)
 			{
-				return DateHelper.MakeDateTimeLocal(connection.Table<License>().FirstOrDefault(l => l.Id == id));
+				return DateHelper.MakeDateTimeLocal(connection.Table<License>().Where(l => l.Id == id).ToList()).FirstOrDefault();
 			}
 		}
 		#endregion License

@@ -1,6 +1,6 @@
 using System;
 using eCard.Models;
-using Microsoft.Toolkit.Mvvm.DependencyInjection;
+using CommunityToolkit.Mvvm.DependencyInjection;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using eCard.ViewModels;

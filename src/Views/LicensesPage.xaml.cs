@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using eCard.Models;
 using eCard.Services;
 using eCard.ViewModels;
-using Microsoft.Toolkit.Mvvm.DependencyInjection;
+using CommunityToolkit.Mvvm.DependencyInjection;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,7 +1,7 @@
 namespace eCard.Views
 {
 	using System;
-	using Microsoft.Toolkit.Mvvm.DependencyInjection;
+	using CommunityToolkit.Mvvm.DependencyInjection;
 	using Services;
 	using Xamarin.Forms;
 	using Xamarin.Forms.Xaml;

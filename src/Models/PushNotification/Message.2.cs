@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace eCard.Models.PushNotification
 {
-	public class Message
+	public partial class Message
 	{
 		/// <summary>
 		/// Every MessageTemplate value used in ToString needs an entry here, or the lookup throws.

@@ -2,10 +2,8 @@ using System;
 
 namespace eCard.Models.PushNotification
 {
-    public class Message
+    public partial class Message
     {
-        public static readonly string UserTagFormat = "user-{0}";
-        public static readonly string LicenseRequestTagFormat = "request-{0}";
         public static readonly string UpdatedAlertFormat = "requestUpdated|{0}|requestUpdated_noAction|{1}";
         public static readonly string NewAlertFormat = "requestCreated|{0}|requestCreated_noAction|{1}";
 
@@ -13,7 +11,6 @@ namespace eCard.Models.PushNotification
         {
         }
 
-        public string Tag { get; set; }
         public string FromAlert { get; set; }
         public string FromNoAction { get; set; }
 
@@ -34,12 +31,6 @@ namespace eCard.Models.PushNotification
             }
             
             return Tag;
-        }
-
-        public override string ToString()
-        {
-            // The cast always succeeds, because every branch returns a string or null.
-            return (string)SelectTitle();
         }
     }
 }
