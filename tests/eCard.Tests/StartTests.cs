@@ -34,7 +34,7 @@ namespace eCard.Tests
 			Assert.Contains("[menu: My licenses | Add new license | About]", screen);
 
 			var requestOnly = Directory.CreateTempSubdirectory().FullName;
-			RunPhone(requestOnly, "rW4it1ngReq1");
+			Assert.StartsWith("== My license request ==", RunPhone(requestOnly, "rW4it1ngReq1"));
 			screen = RunPhone(requestOnly);
 			Assert.StartsWith("== My license request ==", screen);
 			Assert.Contains("Lena Moser", screen);
