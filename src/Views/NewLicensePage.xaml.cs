@@ -17,13 +17,14 @@ namespace eCard.Views
 		}
 
 		/// <summary>
-		/// A token from a link is submitted at once.
+		/// A token from a link is submitted at once, after the navigation that shows this page, so
+		/// that the page that the submit opens comes last.
 		/// </summary>
 		public NewLicensePage(string token)
 		{
 			InitializeComponent();
 			TokenEntry.Text = token;
-			Submit_Clicked(this, EventArgs.Empty);
+			Xamarin.Forms.Device.BeginInvokeOnMainThread(() => Submit_Clicked(this, EventArgs.Empty));
 		}
 
 		async void Submit_Clicked(object sender, EventArgs e)

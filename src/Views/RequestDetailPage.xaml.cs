@@ -92,8 +92,8 @@ namespace eCard.Views
 				return;
 			}
 
+			// The page shows the update through Database_OnLicenseChanged.
 			database.UpdateRequest(refreshed);
-			Show(refreshed);
 		}
 
 		async void ToolbarItemDelete_Activated(object sender, EventArgs e)
