@@ -67,7 +67,7 @@ namespace Xamarin.Essentials
 {
 	public static class FileSystem
 	{
-		static string appDataDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "eCard");
+		static string appDataDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "eCard");
 
 		/// <summary>
 		/// The app's own data folder, made on first use; the phone stand-in and the tests may point it elsewhere.

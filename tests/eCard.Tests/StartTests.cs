@@ -15,7 +15,8 @@ namespace eCard.Tests
 		{
 			Reset();
 			var installations = EcardApi.Program.Installations.Count;
-			var phone = Directory.CreateTempSubdirectory().FullName;
+			// Data homes that do not exist yet: the phone makes its data folder under them.
+			var phone = Path.Combine(Directory.CreateTempSubdirectory().FullName, "home");
 			var screen = RunPhone(phone);
 			Assert.StartsWith("== Add new license ==", screen);
 			Assert.Contains("[menu: Add new license | About]", screen);
@@ -33,7 +34,7 @@ namespace eCard.Tests
 			Assert.StartsWith("== All licenses ==", screen);
 			Assert.Contains("[menu: My licenses | Add new license | About]", screen);
 
-			var requestOnly = Directory.CreateTempSubdirectory().FullName;
+			var requestOnly = Path.Combine(Directory.CreateTempSubdirectory().FullName, "home");
 			Assert.StartsWith("== My license request ==", RunPhone(requestOnly, "rW4it1ngReq1"));
 			screen = RunPhone(requestOnly);
 			Assert.StartsWith("== My license request ==", screen);
