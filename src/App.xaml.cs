@@ -138,7 +138,7 @@ namespace eCard
 				// Requests not stored on this device are ignored.
 				if (currenRequest == null) return;
 
-				var updatedRequest = (Request)await apiService.ValidateTokenAsync(currenRequest.Id);
+				var updatedRequest = await apiService.ValidateTokenAsync(currenRequest.Id) as Request;
 
 				if (updatedRequest == null || database.UpdateRequest(updatedRequest) == false) return;
 			}
@@ -151,7 +151,7 @@ namespace eCard
 				bool hasUpdated = false;
 
 				// All validations run at once. Results are read only after WhenAll, so .Result no
-				// longer waits. Each task is cast to Task<object>, then to License.
+				// longer waits. Each task is cast to Task<object>, its result read as License.
 				var tasks = new List<Task>();
 
 				foreach (var license in licenses)
@@ -164,7 +164,7 @@ namespace eCard
 
 				foreach (var task in tasks)
 				{
-					var result = (License)((Task<object>)task).Result;
+					var result = ((Task<object>)task).Result as License;
 
 					if (result == null) continue;
 

@@ -8,22 +8,20 @@ namespace eCard.Helpers
     {
         /// <summary>
         /// Converts the four licence dates to local time in place and returns the same instance. An
-        /// Unspecified value is treated as UTC: it is first passed through ToUniversalTime, then
-        /// back through ToLocalTime.
+        /// Unspecified value is treated as UTC: it is first marked as UTC, then passed through
+        /// ToLocalTime.
         /// </summary>
         internal static License MakeDateTimeLocal(License license)
         {
-            // Without this step, ToLocalTime would read an Unspecified value as UTC anyway, so the
-            // round trip only matters for the Kind of the result.
             if (license.DateOfBirth.Kind == DateTimeKind.Unspecified)
             {
-                license.DateOfBirth = license.DateOfBirth.ToUniversalTime();
+                license.DateOfBirth = DateTime.SpecifyKind(license.DateOfBirth, DateTimeKind.Utc);
             }
             license.DateOfBirth = license.DateOfBirth.ToLocalTime();
 
             if (license.ExpiresOn.Kind == DateTimeKind.Unspecified)
             {
-                license.ExpiresOn = license.ExpiresOn.ToUniversalTime();
+                license.ExpiresOn = DateTime.SpecifyKind(license.ExpiresOn, DateTimeKind.Utc);
             }
             license.ExpiresOn = license.ExpiresOn.ToLocalTime();
 
@@ -31,13 +29,13 @@ namespace eCard.Helpers
             // null.
             if (license.RetiredOn?.Kind == DateTimeKind.Unspecified)
             {
-                license.RetiredOn = license.RetiredOn?.ToUniversalTime();
+                license.RetiredOn = DateTime.SpecifyKind(license.RetiredOn.Value, DateTimeKind.Utc);
             }
             license.RetiredOn = license.RetiredOn?.ToLocalTime();
 
             if (license.SuspendedUntil?.Kind == DateTimeKind.Unspecified)
             {
-                license.SuspendedUntil = license.SuspendedUntil?.ToUniversalTime();
+                license.SuspendedUntil = DateTime.SpecifyKind(license.SuspendedUntil.Value, DateTimeKind.Utc);
             }
             license.SuspendedUntil = license.SuspendedUntil?.ToLocalTime();
             return license;
@@ -56,8 +54,8 @@ namespace eCard.Helpers
         }
 
         /// <summary>
-        /// The reverse of MakeDateTimeLocal. Here an Unspecified value is treated as local time
-        /// before converting to UTC, so the two methods disagree on how Unspecified is read.
+        /// The reverse of MakeDateTimeLocal. Here too an Unspecified value is read as UTC: ToLocalTime
+        /// reads it so, and ToUniversalTime turns it back.
         /// </summary>
         internal static License MakeDateTimeUTC(License license)
         {

@@ -41,7 +41,7 @@ namespace eCard.Helpers
                 }
             }
             // Unsubscribing removed items stops them from raising events for this collection. A
-            // Reset (Clear) supplies no OldItems, so cleared items stay subscribed.
+            // Reset (Clear) supplies no OldItems, so ClearItems unsubscribes cleared items.
             if (e.OldItems != null)
             {
                 foreach (Object item in e.OldItems)
@@ -49,6 +49,15 @@ namespace eCard.Helpers
                     ((INotifyPropertyChanged)item).PropertyChanged -= new PropertyChangedEventHandler(ItemPropertyChanged);
                 }
             }
+        }
+
+        protected override void ClearItems()
+        {
+            foreach (var item in this)
+            {
+                item.PropertyChanged -= new PropertyChangedEventHandler(ItemPropertyChanged);
+            }
+            base.ClearItems();
         }
 
         void ItemPropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -192,11 +192,16 @@ namespace eCard.Services
 
 		private bool NotifyLicenseCountChanged()
 		{
-			OnLicenseCountChanged?.Invoke(this, new LicenseCountChangedEventArgs()
+			LicenseCountChangedEventArgs counts;
+			lock (locker)
 			{
-				LicenseCount = connection.Table<License>().Count(),
-				RequestCount = connection.Table<Request>().Count()
-			});
+				counts = new LicenseCountChangedEventArgs()
+				{
+					LicenseCount = connection.Table<License>().Count(),
+					RequestCount = connection.Table<Request>().Count()
+				};
+			}
+			OnLicenseCountChanged?.Invoke(this, counts);
 			return true;
 		}
 

@@ -45,7 +45,7 @@ namespace eCard.Views
             else
                 license = database.GetLicense(id);
             // With no matching license, Model and BindingContext stay null and the grid is never
-            // built; handlers that read Model.Id then throw.
+            // built; handlers then read a null id.
             if (license == null) return;
 
             Model = new LicenseDetailViewModel(license);
@@ -71,7 +71,7 @@ namespace eCard.Views
         {
             // Removals are ignored here; only an update to the license on display reloads it into
             // the model.
-            if (!e.WasRemoved && e.Id == Model.Id)
+            if (!e.WasRemoved && e.Id == Model?.Id)
             {
                 var database = Ioc.Default.GetRequiredService<LicenseDatabase>();
                 Model.Update(database.GetLicense(e.Id));
@@ -292,9 +292,8 @@ namespace eCard.Views
             var apiService = Ioc.Default.GetRequiredService<ApiService>();
             var database = Ioc.Default.GetRequiredService<LicenseDatabase>();
 
-            // Only a null result is treated as invalid; any other failure from the server call
-            // propagates out of this async void handler.
-            var license = (License)await apiService.ValidateTokenAsync(Model.Id);
+            // A null result or an error message is treated as invalid.
+            var license = await apiService.ValidateTokenAsync(Model?.Id) as License;
             if (license == null)
             {
                 await DisplayAlert("Warning", "This license seems not to be valid anymore.", "OK");
@@ -304,7 +303,7 @@ namespace eCard.Views
             // record and the model both carry the new photo.
             license.ProfileImageData = await apiService.GetProfileImageAsync(Model.Id);
             database.UpdateLicense(license);
-            Model.Update(license);
+            Model.Update(DateHelper.MakeDateTimeLocal(license));
         }
 
         async void ToolbarItemDelete_Activated(object sender, System.EventArgs e)
@@ -319,7 +318,7 @@ namespace eCard.Views
 
             // The license is removed locally before push registrations are updated, so the update
             // sees the reduced set of licenses.
-            database.RemoveLicense(Model.Id);
+            database.RemoveLicense(Model?.Id);
             await apiService.UpdatePushNotificationsAsync();
             var navigationService = Ioc.Default.GetRequiredService<NavigationService>();
             // The count is taken after removal and appears to span both licenses and requests,

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using eCard.Helpers;
 using eCard.Models;
 using eCard.Services;
 using eCard.ViewModels;
@@ -40,11 +41,11 @@ namespace eCard.Views
 				tasks.Add(apiService.ValidateTokenAsync(license.Id));
 			}
 
-			// Every token is checked in parallel; a faulted task or null result leaves that entry
-			// unchanged, so one failing check does not stop the refresh.
+			// Every token is checked in parallel; a faulted task, null result or error message leaves
+			// that entry unchanged, so one failing check does not stop the refresh.
 			await Task.WhenAll(tasks.ToArray());
 			foreach (var task in tasks) {
-				if (task.IsFaulted || task.Result == null) {
+				if (task.IsFaulted || task.Result == null || task.Result is string) {
 					continue;
 				}
 
@@ -56,16 +57,16 @@ namespace eCard.Views
 					database.UpdateLicense(license);
 					var licenseItem = Model.Items.FirstOrDefault(i => i.Id == license.Id);
 					if (licenseItem != null) {
-						licenseItem.Update(license);
+						licenseItem.Update(DateHelper.MakeDateTimeLocal(license));
 					}
 				} else {
 					var request = task.Result as Request;
 					var item = Model.Items.FirstOrDefault(i => i.Id == request.Id);
 					if (!string.IsNullOrEmpty(request.UseLicenseToken)) {
 						// A request with a licence token has been approved; the prefixed token is
-						// validated as a licence, and only a non-null result turns the request
+						// validated as a licence, and only a licence result turns the request
 						// into a licence.
-						var license = (License) await apiService.ValidateTokenAsync("a" + request.UseLicenseToken);
+						var license = await apiService.ValidateTokenAsync("a" + request.UseLicenseToken) as License;
 						if (license != null) {
 							database.RemoveRequest(request);
 							license.ProfileImageData =
@@ -75,7 +76,7 @@ namespace eCard.Views
 							// list keeps its order without re-sorting.
 							var itemIndex = Model.Items.IndexOf(item);
 							Model.Items.Remove(item);
-							Model.Items.Insert(itemIndex, new LicenseListItemViewModel(license));
+							Model.Items.Insert(itemIndex, new LicenseListItemViewModel(DateHelper.MakeDateTimeLocal(license)));
 						}
 					} else {
 						database.UpdateRequest(request);

@@ -64,6 +64,27 @@ namespace eCard.Tests
 		}
 
 		[Fact]
+		public void Dates_stored_in_UTC_are_shown_in_local_time()
+		{
+			try
+			{
+				Environment.SetEnvironmentVariable("TZ", "America/New_York");
+				TimeZoneInfo.ClearCachedData();
+				Reset();
+				Add("aA1b2C3d4E5f");
+				Assert.Contains("Date of birth\nApril 11, 1998", Screen());
+				Assert.Contains("License expires on\nJanuary 30, 2027", Screen());
+				Toolbar("Refresh information");
+				Assert.Contains("License expires on\nJanuary 30, 2027", Screen());
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("TZ", "UTC");
+				TimeZoneInfo.ClearCachedData();
+			}
+		}
+
+		[Fact]
 		public void The_renewal_link_opens_the_renewal_address()
 		{
 			Reset();
@@ -84,9 +105,15 @@ namespace eCard.Tests
 			Assert.Contains("Status\nSuspended", Screen());
 			Assert.Equal("Suspended", Database.GetLicense("aA1b2C3d4E5f").Status);
 
+			// An answer that cannot be read gives the same warning.
+			Edit("licenses.A1b2C3d4E5f.expiresOn", "unknown");
+			Toolbar("Refresh information");
+			Assert.Equal("Warning: This license seems not to be valid anymore.", Alerts.Single());
+
 			Edit("licenses.A1b2C3d4E5f", null);
 			Toolbar("Refresh information");
 			Assert.Equal("Warning: This license seems not to be valid anymore.", Alerts.Last());
+			Assert.Equal(2, Alerts.Count);
 
 			Connectivity.NetworkAccess = NetworkAccess.None;
 			Toolbar("Refresh information");

@@ -1,4 +1,5 @@
 using System.Linq;
+using eCard.ViewModels;
 using Xunit;
 using static eCard.Tests.Started;
 using static Phone.Phone;
@@ -35,8 +36,18 @@ namespace eCard.Tests
 			Add("rD0neReq0002");
 			Choose("Add new license");
 			Add("aA1b2C3d4E5f");
-			Edit("licenses.A1b2C3d4E5f.status", "Retired");
 
+			// Answers that cannot be read, for a licence and for the licence of an approved request,
+			// leave both cards as they are and end the refresh.
+			Edit("licenses.A1b2C3d4E5f.expiresOn", "unknown");
+			Edit("licenses.Appr0v3dL1c.expiresOn", "unknown");
+			PullToRefresh();
+			Assert.False(((LicensesViewModel)ShownPage.BindingContext).IsRefreshing);
+			Assert.NotNull(Database.GetRequest("rD0neReq0002"));
+			Edit("licenses.A1b2C3d4E5f.expiresOn", "2027-01-31T00:00:00Z");
+			Edit("licenses.Appr0v3dL1c.expiresOn", "2027-12-31T00:00:00Z");
+
+			Edit("licenses.A1b2C3d4E5f.status", "Retired");
 			PullToRefresh();
 
 			var screen = Screen();

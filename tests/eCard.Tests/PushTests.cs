@@ -1,5 +1,6 @@
 using System.Linq;
 using eCard.Helpers;
+using eCard.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
@@ -50,6 +51,10 @@ namespace eCard.Tests
 			Add("aJ0n4sB3rg01");
 			Edit("licenses.J0n4sB3rg01.status", "Suspended");
 			Edit("requests.W4it1ngReq1.isPaid", true);
+			// An answer that cannot be read leaves that licence as it is; a detail page that found
+			// no licence stays open.
+			Edit("licenses.A1b2C3d4E5f.expiresOn", "unknown");
+			Run(() => ShownPage.Navigation.PushAsync(new LicenseDetailPage("aUnknownTok1")));
 
 			Push("{\"Tag\":\"User_1001\",\"MessageId\":5,\"MessageParameters\":[\"Active\",\"Suspended\"]}");
 			Assert.Equal("eCard: Your license status changed from Active to Suspended.", Alerts.Single());
@@ -63,6 +68,11 @@ namespace eCard.Tests
 			Push("{\"Tag\":\"Request_9999\",\"MessageId\":12}");
 			Push("{\"Tag\":\"Other_1\",\"MessageId\":12}");
 			Assert.Equal(2, Alerts.Count);
+
+			Toolbar("Refresh information");
+			Assert.Equal("Warning: This license seems not to be valid anymore.", Alerts.Last());
+			Toolbar("Remove license");
+			Assert.Equal(3, Database.TotalItemsCount());
 		}
 	}
 }

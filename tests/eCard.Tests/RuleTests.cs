@@ -2,6 +2,7 @@ using eCard.Abstractions;
 using eCard.Helpers;
 using eCard.Models;
 using eCard.Models.PushNotification;
+using eCard.ViewModels;
 using Xamarin.Forms;
 using Xunit;
 
@@ -27,6 +28,18 @@ namespace eCard.Tests
 			var message = new Message { Tag = "User_1", MessageId = MessageTemplate.ChangedLicenseExpireDate, MessageParameters = new object[] { "old", "2027-12-31" } };
 			Assert.Equal("Your license now expires on 2027-12-31.", message.ToString());
 			Assert.Equal(8, (int)MessageTemplate.LicenseRequestWasAcceptedByNMB);
+		}
+
+		[Fact]
+		public void Cleared_items_no_longer_raise_changes_through_the_collection()
+		{
+			var item = new LicenseListItemViewModel(new License { Id = "aA1b2C3d4E5f" });
+			var items = new TrulyObservableCollection<LicenseListItemViewModel> { item };
+			items.Clear();
+			var changes = 0;
+			items.CollectionChanged += (sender, e) => changes++;
+			item.Update(new License { Id = "aA1b2C3d4E5f" });
+			Assert.Equal(0, changes);
 		}
 
 		[Fact]

@@ -25,6 +25,9 @@ namespace eCard.Tests
 
 		static Started()
 		{
+			// The app shows stored dates in local time, and the expected texts are those of UTC.
+			Environment.SetEnvironmentVariable("TZ", "UTC");
+			TimeZoneInfo.ClearCachedData();
 			File.Copy(sample, dataFile);
 			var server = EcardApi.Program.Build(new[] { "--urls", "http://127.0.0.1:0", dataFile });
 			server.StartAsync().Wait();
