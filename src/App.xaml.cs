@@ -133,12 +133,12 @@ namespace eCard
 			// under that tag. Any other tag returns without notifying the user.
 			if (message.Tag.StartsWith(Message.LicenseRequestTagFormat))
 			{
-				var currenRequest = database.GetRequestByTag(message.Tag);
+				var currentRequest = database.GetRequestByTag(message.Tag);
 
 				// Requests not stored on this device are ignored.
-				if (currenRequest == null) return;
+				if (currentRequest == null) return;
 
-				var updatedRequest = await apiService.ValidateTokenAsync(currenRequest.Id) as Request;
+				var updatedRequest = await apiService.ValidateTokenAsync(currentRequest.Id) as Request;
 
 				if (updatedRequest == null || database.UpdateRequest(updatedRequest) == false) return;
 			}
@@ -184,7 +184,7 @@ namespace eCard
 			else return;
 
 			// The alert text comes from Message.ToString, which picks it by tag.
-			await DependencyService.Get<INotificationService>().NotifiyUserAsync(message.ToString());
+			await DependencyService.Get<INotificationService>().NotifyUserAsync(message.ToString());
 		}
 
 		public void SetMainPage()

@@ -8,6 +8,6 @@ namespace eCard.Abstractions
         /// The tags select which pushes this installation receives.
         /// </summary>
         Task RegisterForPushNotificationsAsync(IApiConnector client, string[] tags);
-        Task NotifiyUserAsync(string message);
+        Task NotifyUserAsync(string message);
     }
 }

@@ -13,8 +13,8 @@ namespace eCard.Helpers
 	{
 		private static readonly string apiBaseUri = Environment.GetEnvironmentVariable("ECARD_API") ?? "https://ecard-api.example/Api/";
 		private readonly HttpClient client;
-		private const string ConfigureAsyncApplicationIdKey = "applicationInstallationId";
-		private const string ConfigureAsyncInstallationConfigPath = "MobileServices.Installation.config";
+		private const string ApplicationInstallationIdKey = "applicationInstallationId";
+		private const string InstallationConfigPath = "MobileServices.Installation.config";
 
 		public ApiConnector()
 		{
@@ -81,11 +81,11 @@ namespace eCard.Helpers
 			{
 				var storage = DependencyService.Get<IApplicationStorage>();
 				string value = null;
-				if (storage.TryReadSetting(ConfigureAsyncInstallationConfigPath, out var settingValue))
+				if (storage.TryReadSetting(InstallationConfigPath, out var settingValue))
 				{
 					try
 					{
-						value = (string)JToken.Parse(settingValue as string)[ConfigureAsyncApplicationIdKey];
+						value = (string)JToken.Parse(settingValue as string)[ApplicationInstallationIdKey];
 					}
 					catch (Exception)
 					{
@@ -98,10 +98,10 @@ namespace eCard.Helpers
 					value = Guid.NewGuid().ToString();
 					var config = new JObject
 					{
-						[ConfigureAsyncApplicationIdKey] = value
+						[ApplicationInstallationIdKey] = value
 					}.ToString();
 					// This overwrites any malformed stored config.
-					storage.WriteSetting(ConfigureAsyncInstallationConfigPath, config);
+					storage.WriteSetting(InstallationConfigPath, config);
 				}
 				return value;
 			}

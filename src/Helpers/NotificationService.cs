@@ -41,7 +41,7 @@ namespace eCard.Helpers
 			await client.Post("installations", installation);
 		}
 
-		public async Task NotifiyUserAsync(string message)
+		public async Task NotifyUserAsync(string message)
 		{
 			await Application.Current.MainPage.DisplayAlert("eCard", message, "OK");
 		}
