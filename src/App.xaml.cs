@@ -151,20 +151,19 @@ namespace eCard
 				bool hasUpdated = false;
 
 				// All validations run at once. Results are read only after WhenAll, so .Result no
-				// longer waits. Each task is cast to Task<object>, its result read as License.
-				var tasks = new List<Task>();
+				// longer waits. Each result is read as License.
+				var tasks = new List<Task<object>>();
 
 				foreach (var license in licenses)
 				{
-					var licenseId = license.Id;
-					tasks.Add(apiService.ValidateTokenAsync(licenseId));
+					tasks.Add(apiService.ValidateTokenAsync(license.Id));
 				}
 
 				await Task.WhenAll(tasks);
 
 				foreach (var task in tasks)
 				{
-					var result = ((Task<object>)task).Result as License;
+					var result = task.Result as License;
 
 					if (result == null) continue;
 

@@ -16,7 +16,7 @@ namespace eCard.Helpers
         public TrulyObservableCollection()
             : base()
         {
-            CollectionChanged += new NotifyCollectionChangedEventHandler(FullObservableCollectionCollectionChanged);
+            CollectionChanged += TrulyObservableCollectionCollectionChanged;
         }
 
         /// <summary>
@@ -31,13 +31,13 @@ namespace eCard.Helpers
             }
         }
 
-        private void FullObservableCollectionCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        private void TrulyObservableCollectionCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             if (e.NewItems != null)
             {
                 foreach (Object item in e.NewItems)
                 {
-                    ((INotifyPropertyChanged)item).PropertyChanged += new PropertyChangedEventHandler(ItemPropertyChanged);
+                    ((INotifyPropertyChanged)item).PropertyChanged += ItemPropertyChanged;
                 }
             }
             // Unsubscribing removed items stops them from raising events for this collection. A
@@ -46,7 +46,7 @@ namespace eCard.Helpers
             {
                 foreach (Object item in e.OldItems)
                 {
-                    ((INotifyPropertyChanged)item).PropertyChanged -= new PropertyChangedEventHandler(ItemPropertyChanged);
+                    ((INotifyPropertyChanged)item).PropertyChanged -= ItemPropertyChanged;
                 }
             }
         }
@@ -55,7 +55,7 @@ namespace eCard.Helpers
         {
             foreach (var item in this)
             {
-                item.PropertyChanged -= new PropertyChangedEventHandler(ItemPropertyChanged);
+                item.PropertyChanged -= ItemPropertyChanged;
             }
             base.ClearItems();
         }
@@ -64,8 +64,7 @@ namespace eCard.Helpers
         {
             // IndexOf finds the first equal item. If the sender is no longer in the list, the
             // index is -1.
-            NotifyCollectionChangedEventArgs a = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, sender, sender, IndexOf((T)sender));
-            OnCollectionChanged(a);
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, sender, sender, IndexOf((T)sender)));
         }
     }
 }

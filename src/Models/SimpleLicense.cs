@@ -59,7 +59,7 @@ namespace eCard.Models
         /// </summary>
         public static explicit operator SimpleLicense(License v)
         {
-            var license = new SimpleLicense
+            return new SimpleLicense
             {
                 Id = v.Id,
                 FirstName = v.FirstName,
@@ -68,8 +68,6 @@ namespace eCard.Models
                 Federation = v.Federation,
                 Role = v.Role
             };
-
-            return license;
         }
     }
 }

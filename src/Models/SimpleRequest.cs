@@ -59,7 +59,7 @@ namespace eCard.Models
         /// </summary>
         public static explicit operator SimpleRequest(Request v)
         {
-            var request = new SimpleRequest
+            return new SimpleRequest
             {
                 Id = v.Id,
                 Email = v.Email,
@@ -68,8 +68,6 @@ namespace eCard.Models
                 Status = v.Status,
                 DateCreated = EntryDetailView.FormatDateString(v.DateCreated)
             };
-
-            return request;
         }
     }
 }

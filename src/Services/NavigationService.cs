@@ -42,7 +42,7 @@ namespace eCard.Services
 			if (pagesByKey.ContainsKey(pageKey))
 			{
 				var type = pagesByKey[pageKey];
-				System.Reflection.ConstructorInfo constructor;
+				ConstructorInfo constructor;
 				object[] parameters = new object[] { };
 
 				if (parameter == null)

@@ -109,14 +109,14 @@ namespace eCard.Views
                 }
                 else
                 {
-                    text = $"Your license has expired.";
+                    text = "Your license has expired.";
                 }
 
                 var warning = new Label { Style = (Style)Application.Current.Resources["ContentWarning"], Text = text, HorizontalOptions = LayoutOptions.Center };
                 DataGrid.Children.Add(warning, 0, row++);
                 Grid.SetColumnSpan(warning, 2);
 
-                var linkButton = new LinkButton { Style = (Style)Application.Current.Resources["LinkButton"], Command = new Command(() => { Launcher.OpenAsync(new Uri(model.RenewalUrl)); }), Text = $"Renew your license now", HorizontalOptions = LayoutOptions.FillAndExpand };
+                var linkButton = new LinkButton { Style = (Style)Application.Current.Resources["LinkButton"], Command = new Command(() => { Launcher.OpenAsync(new Uri(model.RenewalUrl)); }), Text = "Renew your license now", HorizontalOptions = LayoutOptions.FillAndExpand };
                 DataGrid.Children.Add(linkButton, 0, row++);
                 Grid.SetColumnSpan(linkButton, 2);
             }
@@ -132,7 +132,7 @@ namespace eCard.Views
                         string text = null;
                         if (model.RetiredOn.Value < DateTime.Now)
                         {
-                            text = $"Your education has expired.";
+                            text = "Your education has expired.";
                         }
                         else
                         {
@@ -143,7 +143,7 @@ namespace eCard.Views
                         DataGrid.Children.Add(warning, 0, row++);
                         Grid.SetColumnSpan(warning, 2);
 
-                        var linkButton = new LinkButton { Style = (Style)Application.Current.Resources["LinkButton"], Command = new Command(() => { Launcher.OpenAsync(new Uri("https://www.federation.example/Calendar/Official")); }), Text = $"Register to a congress now", HorizontalOptions = LayoutOptions.FillAndExpand };
+                        var linkButton = new LinkButton { Style = (Style)Application.Current.Resources["LinkButton"], Command = new Command(() => { Launcher.OpenAsync(new Uri("https://www.federation.example/Calendar/Official")); }), Text = "Register to a congress now", HorizontalOptions = LayoutOptions.FillAndExpand };
                         DataGrid.Children.Add(linkButton, 0, row++);
                         Grid.SetColumnSpan(linkButton, 2);
                     }
@@ -243,7 +243,7 @@ namespace eCard.Views
             AddLabelToGrid(0, row, content, "Administrator");
             AddLabelToGrid(1, row++, content, "MemberContactName", true);
 
-            var actionButton = new LinkButton { Style = (Style)Application.Current.Resources["LinkButton"], Command = new Command(() => { Launcher.OpenAsync(new Uri($"mailto:{model.MemberContactEmail}")); }), Text = $"Contact my federation", HorizontalOptions = LayoutOptions.FillAndExpand };
+            var actionButton = new LinkButton { Style = (Style)Application.Current.Resources["LinkButton"], Command = new Command(() => { Launcher.OpenAsync(new Uri($"mailto:{model.MemberContactEmail}")); }), Text = "Contact my federation", HorizontalOptions = LayoutOptions.FillAndExpand };
             DataGrid.Children.Add(actionButton, 0, row++);
             Grid.SetColumnSpan(actionButton, 2);
 
@@ -262,7 +262,7 @@ namespace eCard.Views
         private void AddLabelToGrid(int x, int y, Style style, string text, bool isBound = false, string format = null)
         {
             var label = new Label { Style = style };
-            if (isBound == true)
+            if (isBound)
             {
                 if (format == null)
                 {
@@ -282,7 +282,7 @@ namespace eCard.Views
 
         }
 
-        async void ToolbarItemRefresh_Activated(object sender, System.EventArgs e)
+        async void ToolbarItemRefresh_Activated(object sender, EventArgs e)
         {
             if (Connectivity.NetworkAccess == NetworkAccess.None)
             {
@@ -306,7 +306,7 @@ namespace eCard.Views
             Model.Update(DateHelper.MakeDateTimeLocal(license));
         }
 
-        async void ToolbarItemDelete_Activated(object sender, System.EventArgs e)
+        async void ToolbarItemDelete_Activated(object sender, EventArgs e)
         {
             // The confirm button returns true, so a false result means the holder chose to keep
             // the license.
