@@ -50,7 +50,7 @@ namespace eCard.Views
 				}
 
 				if (task.Result is License) {
-					var license = ((License) task.Result);
+					var license = (License) task.Result;
 					// The server result carries no picture, so the stored profile image is copied
 					// over before the record is replaced.
 					license.ProfileImageData = database.GetLicense(license.Id).ProfileImageData;
@@ -66,7 +66,7 @@ namespace eCard.Views
 						// A request with a licence token has been approved; the prefixed token is
 						// validated as a licence, and only a licence result turns the request
 						// into a licence.
-						var license = await apiService.ValidateTokenAsync("a" + request.UseLicenseToken) as License;
+						var license = await apiService.ValidateTokenAsync(TokenQuery.LicenseToken + request.UseLicenseToken) as License;
 						if (license != null) {
 							database.RemoveRequest(request);
 							license.ProfileImageData =

@@ -83,7 +83,7 @@ namespace eCard.Views
 
 			// An approved request carries its licence token and becomes that licence.
 			if (!string.IsNullOrEmpty(refreshed.UseLicenseToken)
-				&& await apiService.ValidateTokenAsync("a" + refreshed.UseLicenseToken) is License license)
+				&& await apiService.ValidateTokenAsync(TokenQuery.LicenseToken + refreshed.UseLicenseToken) is License license)
 			{
 				database.RemoveRequest(refreshed);
 				license.ProfileImageData = await apiService.GetProfileImageAsync(new TokenQuery(license.Id));
